@@ -156,9 +156,9 @@ namespace StudBase
 
         // Методы сериализации/десериализации
         // Сохранить в файл
-        public void SaveToFile()
+        public void SaveToFile(string folder = "new_student")
         {
-            string new_path = System.IO.Path.Combine(Properties.Settings.Default.db_dir, "new_student");
+            string new_path = System.IO.Path.Combine(Properties.Settings.Default.db_dir, folder);
             BinaryFormatter _v = new BinaryFormatter();
             if (!Directory.Exists(new_path)) Directory.CreateDirectory(new_path);
             using (FileStream _u = new FileStream(new_path + "/" + Lname + FName + SName + BirthDayString, FileMode.Create, FileAccess.Write))

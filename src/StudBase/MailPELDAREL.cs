@@ -1,0 +1,34 @@
+using System.Net.Mail;
+
+namespace StudBase
+{
+	// Письма абитуриенту о решении по онлайн заявке
+	static class MailPELDAREL
+	{
+		public static void SendAllow(StudentOnlineData info)
+		{
+			Send(info, "Заявление принято",
+				"Здравствуйте, " + info.GetValue("FirstName") + " " + info.GetValue("SecondName") + "!\n" +
+				"Ваше заявление о приеме утверждено.\n" +
+				"Специальность: " + info.GetValue("spec_name") + "\n" +
+				"Номер договора: " + info.GetValue("dogovor"));
+		}
+
+		public static void SendDismiss(StudentOnlineData info, string reason)
+		{
+			Send(info, "Заявление отклонено",
+				"Здравствуйте, " + info.GetValue("FirstName") + " " + info.GetValue("SecondName") + "!\n" +
+				"Ваше заявление о приеме отклонено.\n" +
+				"Причина: " + reason);
+		}
+
+		static void Send(StudentOnlineData info, string subject, string body)
+		{
+			using (var client = new SmtpClient(Properties.Settings.Default.smtp_host, Properties.Settings.Default.smtp_port))
+			using (var message = new MailMessage(Properties.Settings.Default.mail_from, info.GetValue("Email"), subject, body))
+			{
+				client.Send(message);
+			}
+		}
+	}
+}

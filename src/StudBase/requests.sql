@@ -1,0 +1,51 @@
+-- Таблица онлайн заявок на сайте колледжа (MySQL/MariaDB), из нее читает JoinSql.
+-- Имена столбцов - ключи, по которым winNewAbiturient импортирует заявку.
+CREATE TABLE IF NOT EXISTS requests (
+  ID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  LastName VARCHAR(100) NOT NULL,
+  FirstName VARCHAR(100) NOT NULL,
+  SecondName VARCHAR(100) NOT NULL DEFAULT '',
+  Gender INT NOT NULL DEFAULT 0,           -- 1 - женский
+  DepartmentID INT NOT NULL DEFAULT 1,     -- 1 - очное, 2 и 3 - заочное
+  Birtday DATE NOT NULL,
+  BirthdayPlace VARCHAR(255),
+  Address VARCHAR(255),
+  AddressLive VARCHAR(255),
+  Phone VARCHAR(50),
+  Snils VARCHAR(50),
+  Nation VARCHAR(100),
+  DocType VARCHAR(100),
+  pass_series VARCHAR(20),
+  pass_number VARCHAR(20),
+  DateGet DATE NOT NULL,
+  Organization VARCHAR(255),
+  DocumentType INT NOT NULL DEFAULT 1,     -- 1 - аттестат, иначе диплом
+  edudoc_series VARCHAR(20),
+  edudoc_number VARCHAR(50),
+  AttestatYear INT,
+  Budget BOOLEAN NOT NULL DEFAULT FALSE,
+  NeedRoom BOOLEAN NOT NULL DEFAULT FALSE,
+  Invalid BOOLEAN NOT NULL DEFAULT FALSE,
+  Orphan1 BOOLEAN NOT NULL DEFAULT FALSE,
+  Orphan2 BOOLEAN NOT NULL DEFAULT FALSE,
+  ParentFIO VARCHAR(255),
+  PhoneParent VARCHAR(50),
+  SnilsParent VARCHAR(50),
+  addressParent VARCHAR(255),
+  NationParent VARCHAR(100),
+  BirthDayParent DATE NOT NULL,
+  ParentFIO2 VARCHAR(255),
+  PhoneParent2 VARCHAR(50),
+  SnilsParent2 VARCHAR(50),
+  addressParent2 VARCHAR(255),
+  NationParent2 VARCHAR(100),
+  BirthDayParent2 DATE NOT NULL,
+  Email VARCHAR(255) NOT NULL,
+  DateSended DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  -- Решение приемной комиссии
+  Allowed BOOLEAN NOT NULL DEFAULT FALSE,
+  ContractNumber VARCHAR(50),
+  SpecialName VARCHAR(255),
+  Dismissed BOOLEAN NOT NULL DEFAULT FALSE,
+  DismissReason TEXT
+) DEFAULT CHARSET = utf8mb4;
