@@ -146,7 +146,7 @@ namespace StudBase
             SetValueToFirst2Cells(sheet, cur_row++, "Отчество", stud.SName, cellStyleBold, cellStyleWithBorder);
             SetValueToFirst2Cells(sheet, cur_row++, "Специальность", stud.Special?.Name + " (" + stud.Special?.Group + ")", cellStyleBold, cellStyleWithBorder);
             SetValueToFirst2Cells(sheet, cur_row++, "Форма обучения", (stud.Special as Special != null && stud.Special.Evening) == true ? "Заочная" : "Очная", cellStyleBold, cellStyleWithBorder);
-            SetValueToFirst2Cells(sheet, cur_row++, "№ п/п", "Наименование документа", cellStyleTextCenter, cellStyleTextCenter);
+            SetValueToFirst2Cells(sheet, cur_row, "№ п/п", "Наименование документа", cellStyleTextCenter, cellStyleTextCenter);
             sheet.GetRow(cur_row).GetCell(2).With(cell =>
             {
                 cell.CellStyle = cellStyleTextCenter;
@@ -559,7 +559,7 @@ namespace StudBase
                 shTitle = Data._BaseClass[spec.BaseClassIndex] + " " + spec.Name.Substring(0, 15) + "...";
             else
                 shTitle = Data._BaseClass[spec.BaseClassIndex] + " " + spec.Name;
-            ISheet mySheet = hssfworkbook.CreateSheet(shTitle);
+            ISheet mySheet = hssfworkbook.CreateSheet(WorkbookUtil.CreateSafeSheetName(shTitle));
             createCells(mySheet, 0, orderedDesc.Count() + 1, 0, 4, null);
             mySheet.GetRow(0).GetCell(0).SetCellValue("Фамилия");
             mySheet.GetRow(0).GetCell(1).SetCellValue("Имя");
@@ -650,7 +650,7 @@ namespace StudBase
             string date = winDate.Date;
             Student[] stud = Data._Students.Where((s) => s.Joined && s.Date.ToShortDateString() == date).ToArray();
             var orderedStud = stud.OrderBy(s => s.SpecialIndex);
-            ExportJoined(orderedStud, "Зачисленные студенты на дату (" + DateTime.Now.ToShortDateString() + "):");
+            ExportJoined(orderedStud, "Зачисленные студенты на дату (" + date + "):");
         }
 
         private void menuExportContingent(object sender, RoutedEventArgs e)
@@ -788,9 +788,9 @@ namespace StudBase
                 return;
             ISheet mySheet = null;
             if (spec.Name.Length > 15)
-                mySheet = wb.CreateSheet(Data._BaseClass[spec.BaseClassIndex] + " " + spec.Name.Substring(0, 15) + "... " + spec.Group);
+                mySheet = wb.CreateSheet(WorkbookUtil.CreateSafeSheetName(Data._BaseClass[spec.BaseClassIndex] + " " + spec.Name.Substring(0, 15) + "... " + spec.Group));
             else
-                mySheet = wb.CreateSheet(Data._BaseClass[spec.BaseClassIndex] + " " + spec.Name + " " + spec.Group);
+                mySheet = wb.CreateSheet(WorkbookUtil.CreateSafeSheetName(Data._BaseClass[spec.BaseClassIndex] + " " + spec.Name + " " + spec.Group));
             createCells(mySheet, 0, orderedDesc.Count() + 5, 0, 4, null);
             mySheet.GetRow(0).GetCell(0).SetCellValue("Фамилия");
             mySheet.GetRow(0).GetCell(1).SetCellValue("Имя");
@@ -920,7 +920,7 @@ namespace StudBase
             font.IsBold = true;
             cellStyle.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
             cellStyle.VerticalAlignment = NPOI.SS.UserModel.VerticalAlignment.Center;
-            ISheet mySheet = hssfworkbook.CreateSheet(sTitle);
+            ISheet mySheet = hssfworkbook.CreateSheet(WorkbookUtil.CreateSafeSheetName(sTitle));
             createCells(mySheet, 0, sortedstudents.Count() + 50, 0, 12, null);
             mySheet.GetRow(0).GetCell(0).SetCellValue(sTitle);
             mySheet.AddMergedRegion(new CellRangeAddress(0, 0, 0, 12));
