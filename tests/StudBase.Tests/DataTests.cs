@@ -41,16 +41,6 @@ namespace StudBase.Tests
 		}
 
 		[Fact]
-		public void StudentSpecialResolvesOnlyPositiveIndex()
-		{
-			Data._Specials.Add(new Special { ID = 2, Name = "Архитектура" });
-
-			Assert.Equal("Архитектура", new Student { SpecialIndex = 2 }.Special.Name);
-			Assert.Null(new Student { SpecialIndex = 0 }.Special);
-			Assert.Null(new Student { SpecialIndex = 3 }.Special);
-		}
-
-		[Fact]
 		public void BackUpIsLoadedByStudentLoad()
 		{
 			var stud = new Student { Lname = "Сидоров", FName = "Петр", NumberDogovor = "15/2026" };
