@@ -373,7 +373,7 @@ namespace StudBase
                 }
                 orphan++;
                 mySheet.CreateRow(orphan);
-                CreateCellAndSetValue(mySheet, orphan, 1, (otdel == 0 ? "Экономика и сервис" : (otdel == 1 ? "Механическое" : (otdel == 2 ? "Архитектура" : "Метеорологическое"))), cellStyleCenter);
+                CreateCellAndSetValue(mySheet, orphan, 1, Data.GetOtdelName(otdel), cellStyleCenter);
                 CreateCellAndSetValue(mySheet, orphan, 3, totalPlacesAll.ToString(), cellStyleCenter);
                 CreateCellAndSetValue(mySheet, orphan, 4, " 9 кл. - " + total9class.ToString() + "\r\n11 кл. -" + total11class.ToString(), cellStyleCenter);
                 CreateCellAndSetValue(mySheet, orphan, 5, totalJoinedAll.ToString(), cellStyleCenter);
