@@ -885,7 +885,7 @@ namespace StudBase
             if (e.OriginalSource is GridViewColumnHeader)
             {
                 SortDescription sd;
-                switch (((GridViewColumnHeader)e.OriginalSource).Content.ToString())
+                switch (((GridViewColumnHeader)e.OriginalSource).Content?.ToString())
                 {
                     case "Дата заявления" :
                         sd = new SortDescription("Date", ListSortDirection.Ascending);
