@@ -1,6 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Text.RegularExpressions;
 
 namespace StudBase
 {
@@ -56,7 +60,7 @@ namespace StudBase
 				return start;
 			using (FileStream _u = new FileStream(path, FileMode.Open, FileAccess.Read))
 			{
-				return (List<T>)new BinaryFormatter().Deserialize(_u);
+				return (List<T>)new BinaryFormatter { Binder = new DataBinder() }.Deserialize(_u);
 			}
 		}
 
@@ -93,6 +97,26 @@ namespace StudBase
 				case 2: return "Архитектура";
 				default: return "Метеорологическое";
 			}
+		}
+	}
+
+	// Файлы базы содержат только списки абитуриентов, специальностей и строк: другие типы не создаются
+	class DataBinder : SerializationBinder
+	{
+		static readonly Type[] types = { typeof(List<Student>), typeof(List<Special>), typeof(List<string>), typeof(Student), typeof(Special) };
+
+		public override Type BindToType(string assemblyName, string typeName)
+		{
+			Type type = types.FirstOrDefault(t => WithoutVersion(t.FullName) == WithoutVersion(typeName));
+			if (type == null)
+				throw new SerializationException("Недопустимый тип в файле базы: " + typeName);
+			return type;
+		}
+
+		// Файлы другой версии программы читаются так же
+		static string WithoutVersion(string typeName)
+		{
+			return Regex.Replace(typeName, @", Version=[^,\]]*", "");
 		}
 	}
 }

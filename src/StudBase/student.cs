@@ -169,7 +169,7 @@ namespace StudBase
         // Загрузить из файла
         public static Student Load(string path)
         {
-            BinaryFormatter _v = new BinaryFormatter();
+            BinaryFormatter _v = new BinaryFormatter { Binder = new DataBinder() };
             Student _res = null;
             if (File.Exists(path))
             {

@@ -169,6 +169,7 @@ namespace StudBase
 			Data.Save();
 			// Создаем нового студента
 			stud = new Student();
+			edit_student = false;
 			gridAbiturient.DataContext = stud;
 		}
 

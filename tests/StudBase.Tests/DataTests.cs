@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using Xunit;
 
 namespace StudBase.Tests
@@ -38,6 +41,28 @@ namespace StudBase.Tests
 
 			Assert.Empty(Data._Students);
 			Assert.Equal(new[] { "Россия" }, Data._Nationality);
+		}
+
+		// Класс не из базы: отмечает, что сериализатор его построил
+		[Serializable]
+		public class Probe : IDeserializationCallback
+		{
+			public static bool Built;
+			public void OnDeserialization(object sender) { Built = true; }
+		}
+
+		[Fact]
+		public void FileWithOtherTypeIsRefused()
+		{
+			Directory.CreateDirectory(dir);
+			string file = Path.Combine(dir, "students");
+			using (var s = File.Create(file))
+				new BinaryFormatter().Serialize(s, new List<Probe> { new Probe() });
+			Probe.Built = false;
+
+			Assert.Throws<SerializationException>(() => Data.Load());
+			Assert.Null(Student.Load(file));
+			Assert.False(Probe.Built);
 		}
 
 		[Fact]

@@ -229,7 +229,7 @@ namespace StudBase
 
         void SaveOpenExl(HSSFWorkbook hssfworkbook)
         {
-            string Document = DateTime.Now.ToShortDateString() + ".xls";
+            string Document = DateTime.Now.ToString("dd.MM.yyyy HH-mm-ss") + ".xls";
             using (var fs = new System.IO.FileStream(Document, System.IO.FileMode.Create))
             {
                 hssfworkbook.Write(fs);
@@ -400,7 +400,7 @@ namespace StudBase
                 }
             }
             orphan++;
-            ordered = Data._Students.Where((s) => s.Special.Evening == false);
+            ordered = Data._Students.Where((s) => s.Special.Evening == false && (date == null || s.Date.ToShortDateString() == date));
             _9class = ordered.Count(s => s.Special.BaseClassIndex < 2);
             _11class = ordered.Count(s => s.Special.BaseClassIndex > 1);
 
@@ -588,7 +588,7 @@ namespace StudBase
 
         private void menuExportNeedRoom(object sender, RoutedEventArgs e)
         {
-            Student[] stud = Data._Students.Where((s) => s.NeedRoom && s.Joined).ToArray();
+            Student[] stud = Data._Students.Where(r => r.Special != null).Where((s) => s.NeedRoom && s.Joined).ToArray();
             var orderedStud = stud.OrderBy(s => s.SpecialIndex);
             HSSFWorkbook hssfworkbook = new HSSFWorkbook();
             ICellStyle cellStyle = hssfworkbook.CreateCellStyle();
@@ -638,7 +638,7 @@ namespace StudBase
         }
         private void menuExportFinalEvening(object sender, RoutedEventArgs e)
         {
-            Student[] stud = Data._Students.Where((s) => s.Joined && s.Special.Evening == true).ToArray();
+            Student[] stud = Data._Students.Where(r => r.Special != null).Where((s) => s.Joined && s.Special.Evening == true).ToArray();
             var orderedStud = stud.OrderBy(s => s.SpecialIndex);
             ExportJoined(orderedStud, "Зачисленные студенты по состоянию на " + DateTime.Now.ToShortDateString() + " (Заочное):");
         }
@@ -713,8 +713,8 @@ namespace StudBase
             int orphan = 1;
             foreach (Student st in students)
             {
-                mySheet.GetRow(orphan).GetCell(0).SetCellValue(st.Special.Group);
-                mySheet.GetRow(orphan).GetCell(1).SetCellValue(st.Special.Evening ? "Да" : "");
+                mySheet.GetRow(orphan).GetCell(0).SetCellValue(st.Special?.Group);
+                mySheet.GetRow(orphan).GetCell(1).SetCellValue(st.Special?.Evening == true ? "Да" : "");
                 mySheet.GetRow(orphan).GetCell(2).SetCellValue(st.Lname);
                 mySheet.GetRow(orphan).GetCell(3).SetCellValue(st.FName);
                 mySheet.GetRow(orphan).GetCell(4).SetCellValue(st.SName);
@@ -737,7 +737,7 @@ namespace StudBase
                 mySheet.GetRow(orphan).GetCell(16).SetCellValue(st.Mark);
                 mySheet.GetRow(orphan).GetCell(17).SetCellValue(st.Commerce ? "Да" : "");
                 mySheet.GetRow(orphan).GetCell(18).SetCellValue(st.NeedRoom ? "Да" : "");
-                mySheet.GetRow(orphan).GetCell(19).SetCellValue(st.Special.BaseClassIndex < 2 ? "Да" : "");
+                mySheet.GetRow(orphan).GetCell(19).SetCellValue(st.Special?.BaseClassIndex < 2 ? "Да" : "");
                 mySheet.GetRow(orphan).GetCell(20).SetCellValue(st.Phone);
                 mySheet.GetRow(orphan).GetCell(21).SetCellValue(st.YearSchoolEnd.ToString());
                 mySheet.GetRow(orphan).GetCell(22).SetCellValue(st.Orphan ? "Да" : "");
@@ -813,7 +813,7 @@ namespace StudBase
 
         private void menuExportPrivateInfo(object sender, RoutedEventArgs e)
         {
-            Student[] stud = Data._Students.Where((s) => s.Joined && s.Special.Evening == false).ToArray();
+            Student[] stud = Data._Students.Where(r => r.Special != null).Where((s) => s.Joined && s.Special.Evening == false).ToArray();
             Student[] orderedStud = stud.OrderBy(s => s.Special.Group).ToArray();
             if (orderedStud.Length == 0)
                 return;
