@@ -131,7 +131,7 @@ namespace StudBase
 				info.AddValue("spec_name", stud.Special.Name);
 				info.AddValue("dogovor", stud.NumberDogovor);
 				JoinSql.Allow(info);
-				MailPELDAREL.SendAllow(info);
+				Mail.SendAllow(info);
 			}
 
 			// Если это новый студент, то вносим в список в данных

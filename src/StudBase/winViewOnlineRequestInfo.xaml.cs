@@ -28,7 +28,7 @@ namespace StudBase
 			}
 			JoinSql.Dismiss(Info, reason);
 
-			MailPELDAREL.SendDismiss(Info, reason);
+			Mail.SendDismiss(Info, reason);
 
 			MessageBox.Show("Заявление отклонено");
 			Close();

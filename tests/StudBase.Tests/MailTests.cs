@@ -36,7 +36,7 @@ namespace StudBase.Tests
 			info.AddValue("spec_name", "Программирование");
 			info.AddValue("dogovor", "D-15/2026");
 
-			MailPELDAREL.SendAllow(info);
+			Mail.SendAllow(info);
 
 			string body = Received().MessageParts[0].BodyData;
 			Assert.Contains("D-15/2026", body);
@@ -46,7 +46,7 @@ namespace StudBase.Tests
 		[Fact]
 		public void SendDismissMailsReason()
 		{
-			MailPELDAREL.SendDismiss(info, "Нет копии аттестата");
+			Mail.SendDismiss(info, "Нет копии аттестата");
 
 			Assert.Contains("Нет копии аттестата", Received().MessageParts[0].BodyData);
 		}

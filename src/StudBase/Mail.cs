@@ -3,7 +3,7 @@ using System.Net.Mail;
 namespace StudBase
 {
 	// Письма абитуриенту о решении по онлайн заявке
-	static class MailPELDAREL
+	static class Mail
 	{
 		public static void SendAllow(StudentOnlineData info)
 		{
