@@ -47,9 +47,9 @@ namespace StudBase
 
 		static void Write<T>(string name, List<T> list)
 		{
-			using (FileStream _u = new FileStream(Path.Combine(Properties.Settings.Default.db_dir, name), FileMode.Create, FileAccess.Write))
+			using (FileStream stream = new FileStream(Path.Combine(Properties.Settings.Default.db_dir, name), FileMode.Create, FileAccess.Write))
 			{
-				new BinaryFormatter().Serialize(_u, list);
+				new BinaryFormatter().Serialize(stream, list);
 			}
 		}
 
@@ -58,9 +58,9 @@ namespace StudBase
 			string path = Path.Combine(Properties.Settings.Default.db_dir, name);
 			if (!File.Exists(path))
 				return start;
-			using (FileStream _u = new FileStream(path, FileMode.Open, FileAccess.Read))
+			using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read))
 			{
-				return (List<T>)new BinaryFormatter { Binder = new DataBinder() }.Deserialize(_u);
+				return (List<T>)new BinaryFormatter { Binder = new DataBinder() }.Deserialize(stream);
 			}
 		}
 

@@ -159,29 +159,29 @@ namespace StudBase
         public void SaveToFile(string folder = "new_student")
         {
             string new_path = System.IO.Path.Combine(Properties.Settings.Default.db_dir, folder);
-            BinaryFormatter _v = new BinaryFormatter();
+            BinaryFormatter formatter = new BinaryFormatter();
             if (!Directory.Exists(new_path)) Directory.CreateDirectory(new_path);
-            using (FileStream _u = new FileStream(new_path + "/" + Lname + FName + SName + BirthDayString, FileMode.Create, FileAccess.Write))
+            using (FileStream stream = new FileStream(new_path + "/" + Lname + FName + SName + BirthDayString, FileMode.Create, FileAccess.Write))
             {
-                _v.Serialize(_u, this);
+                formatter.Serialize(stream, this);
             }
         }
         // Загрузить из файла
         public static Student Load(string path)
         {
-            BinaryFormatter _v = new BinaryFormatter { Binder = new DataBinder() };
-            Student _res = null;
+            BinaryFormatter formatter = new BinaryFormatter { Binder = new DataBinder() };
+            Student result = null;
             if (File.Exists(path))
             {
                 try
                 {
-                    using (FileStream _u = new FileStream(path, FileMode.Open, FileAccess.Read))
+                    using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read))
                     {
-                        _res = ((Student)_v.Deserialize(_u));
+                        result = (Student)formatter.Deserialize(stream);
                     }
                 } catch { }
             }
-            return _res;
+            return result;
         }
 
         // Вывод строки для грида
