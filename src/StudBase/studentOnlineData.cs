@@ -5,29 +5,29 @@ namespace StudBase
 	public class StudentOnlineData
 	{
 		Dictionary<string, string> values = new Dictionary<string, string>();
-		internal void AddValue(string v1, string v2)
+		internal void AddValue(string key, string value)
 		{
-			if (v2 == "True")
-				v2 = "Да";
-			else if (v2 == "False")
-				v2 = "Нет";
-			else if (v1 == "Gender")
+			if (value == "True")
+				value = "Да";
+			else if (value == "False")
+				value = "Нет";
+			else if (key == "Gender")
 			{
-				if (v2 == "1")
-					v2 = "Женский";
+				if (value == "1")
+					value = "Женский";
 				else
-					v2 = "Мужской";
+					value = "Мужской";
 			}
-			if(v1 == "DepartmentID")
+			if(key == "DepartmentID")
 			{
-                if (v2 == "1")
-                    v2 = "Очное отделение";
-                else if (v2 == "2")
-                    v2 = "Заочное отделение (ул. Примерная д. 1)";
-                else if (v2 == "3")
-                    v2 = "Заочное отделение (ул. Условная д.2)* (C применением дистанционных технологий)";
+                if (value == "1")
+                    value = "Очное отделение";
+                else if (value == "2")
+                    value = "Заочное отделение (ул. Примерная д. 1)";
+                else if (value == "3")
+                    value = "Заочное отделение (ул. Условная д.2)* (C применением дистанционных технологий)";
             }
-			values.Add(v1, v2);
+			values.Add(key, value);
 		}
 
 		internal string GetValue(string key)
