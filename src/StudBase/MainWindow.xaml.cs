@@ -138,14 +138,13 @@ namespace StudBase
                 cell.SetCellValue("ОПИСЬ ЛИЧНОГО ДЕЛА № " + (stud.NumberDogovor ?? "").PadRight(10));
                 cell.CellStyle = cellStyleBold;
             });
-            NPOI.SS.Util.CellRangeAddress cra = new NPOI.SS.Util.CellRangeAddress(startRow, startRow, 0, 2);
-            sheet.AddMergedRegion(cra);
+            sheet.AddMergedRegion(new CellRangeAddress(startRow, startRow, 0, 2));
             int cur_row = startRow + 1;
             SetValueToFirst2Cells(sheet, cur_row++, "Фамилия", stud.Lname, cellStyleBold, cellStyleWithBorder);
             SetValueToFirst2Cells(sheet, cur_row++, "Имя", stud.FName, cellStyleBold, cellStyleWithBorder);
             SetValueToFirst2Cells(sheet, cur_row++, "Отчество", stud.SName, cellStyleBold, cellStyleWithBorder);
             SetValueToFirst2Cells(sheet, cur_row++, "Специальность", stud.Special?.Name + " (" + stud.Special?.Group + ")", cellStyleBold, cellStyleWithBorder);
-            SetValueToFirst2Cells(sheet, cur_row++, "Форма обучения", (stud.Special as Special != null && stud.Special.Evening) == true ? "Заочная" : "Очная", cellStyleBold, cellStyleWithBorder);
+            SetValueToFirst2Cells(sheet, cur_row++, "Форма обучения", stud.Special?.Evening == true ? "Заочная" : "Очная", cellStyleBold, cellStyleWithBorder);
             SetValueToFirst2Cells(sheet, cur_row, "№ п/п", "Наименование документа", cellStyleTextCenter, cellStyleTextCenter);
             sheet.GetRow(cur_row).GetCell(2).With(cell =>
             {
