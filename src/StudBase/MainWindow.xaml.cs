@@ -160,23 +160,23 @@ namespace StudBase
                     cell.CellStyle = cellStyleTextCenter;
                 });
 
-            SetValueToBCDCellsMergeBC(wb, sheet, cur_row++, "Заявление", "+", cellStyleWithBorder, cellStyleTextCenter);
-            SetValueToBCDCellsMergeBC(wb, sheet, cur_row++, "Фотографии (6 шт.)", "", cellStyleWithBorder, cellStyleTextCenter);
-            SetValueToBCDCellsMergeBC(wb, sheet, cur_row, "Документ об образовании\nАттестат № " + (stud.AttestatNumber ?? "").PadRight(20) + " от " + (stud.AttestatYear != 0 ? stud.AttestatYear.ToString() : "").PadRight(20) + "г.\nДиплом № " + (stud.DiplomNumber ?? "").PadRight(20) + " от " + (stud.DiplomYear != 0 ? stud.DiplomYear.ToString() : "").PadRight(20) + "г.", (stud.AttestatNumber != null || stud.DiplomNumber != null) ? "+" : "", cellStyleTextCenter, cellStyleTextCenter);
+            SetValueToLast2Cells(wb, sheet, cur_row++, "Заявление", "+", cellStyleWithBorder, cellStyleTextCenter);
+            SetValueToLast2Cells(wb, sheet, cur_row++, "Фотографии (6 шт.)", "", cellStyleWithBorder, cellStyleTextCenter);
+            SetValueToLast2Cells(wb, sheet, cur_row, "Документ об образовании\nАттестат № " + (stud.AttestatNumber ?? "").PadRight(20) + " от " + (stud.AttestatYear != 0 ? stud.AttestatYear.ToString() : "").PadRight(20) + "г.\nДиплом № " + (stud.DiplomNumber ?? "").PadRight(20) + " от " + (stud.DiplomYear != 0 ? stud.DiplomYear.ToString() : "").PadRight(20) + "г.", (stud.AttestatNumber != null || stud.DiplomNumber != null) ? "+" : "", cellStyleTextCenter, cellStyleTextCenter);
             sheet.GetRow(cur_row++).Height = 20 * 45; // в 20 раз больше чем хочется
-            SetValueToBCDCellsMergeBC(wb, sheet, cur_row++, "Копия паспорта с указанием прописки", (stud.Number != null) ? "+" : "", cellStyleWithBorder, cellStyleTextCenter);
-            SetValueToBCDCellsMergeBC(wb, sheet, cur_row++, "Копия аттестата (диплома)", stud.CopyAttestat ? "+" : "", cellStyleWithBorder, cellStyleTextCenter);
-            SetValueToBCDCellsMergeBC(wb, sheet, cur_row++, "СНИЛС (копия)", (stud.Snils != null) ? "+" : "", cellStyleWithBorder, cellStyleTextCenter);
-            SetValueToBCDCellsMergeBC(wb, sheet, cur_row++, "Договор на обучение", (stud.NumberDogovor != null) ? "+" : "", cellStyleWithBorder, cellStyleTextCenter);
-            SetValueToBCDCellsMergeBC(wb, sheet, cur_row++, "Согласие на обработку персональных данных", "+", cellStyleWithBorder, cellStyleTextCenter);
-            SetValueToBCDCellsMergeBC(wb, sheet, cur_row++, "Расписка", stud.CopyAttestat ? "+" : "", cellStyleWithBorder, cellStyleTextCenter);
-            SetValueToBCDCellsMergeBC(wb, sheet, cur_row++, "Индивидуальный учебный план", "", cellStyleWithBorder, cellStyleTextCenter);
-            SetValueToBCDCellsMergeBC(wb, sheet, cur_row, "Документы, предусматривающие льготы на прием в колледж (сироты)", stud.Orphan ? "+" : "", cellStyleWithBorder, cellStyleTextCenter);
+            SetValueToLast2Cells(wb, sheet, cur_row++, "Копия паспорта с указанием прописки", (stud.Number != null) ? "+" : "", cellStyleWithBorder, cellStyleTextCenter);
+            SetValueToLast2Cells(wb, sheet, cur_row++, "Копия аттестата (диплома)", stud.CopyAttestat ? "+" : "", cellStyleWithBorder, cellStyleTextCenter);
+            SetValueToLast2Cells(wb, sheet, cur_row++, "СНИЛС (копия)", (stud.Snils != null) ? "+" : "", cellStyleWithBorder, cellStyleTextCenter);
+            SetValueToLast2Cells(wb, sheet, cur_row++, "Договор на обучение", (stud.NumberDogovor != null) ? "+" : "", cellStyleWithBorder, cellStyleTextCenter);
+            SetValueToLast2Cells(wb, sheet, cur_row++, "Согласие на обработку персональных данных", "+", cellStyleWithBorder, cellStyleTextCenter);
+            SetValueToLast2Cells(wb, sheet, cur_row++, "Расписка", stud.CopyAttestat ? "+" : "", cellStyleWithBorder, cellStyleTextCenter);
+            SetValueToLast2Cells(wb, sheet, cur_row++, "Индивидуальный учебный план", "", cellStyleWithBorder, cellStyleTextCenter);
+            SetValueToLast2Cells(wb, sheet, cur_row, "Документы, предусматривающие льготы на прием в колледж (сироты)", stud.Orphan ? "+" : "", cellStyleWithBorder, cellStyleTextCenter);
             sheet.GetRow(cur_row++).Height = 20 * 20;
-            SetValueToBCDCellsMergeBC(wb, sheet, cur_row++, "Копия медицинского полиса", (stud.Polis != null) ? "+" : "", cellStyleWithBorder, cellStyleTextCenter);
-            SetValueToBCDCellsMergeBC(wb, sheet, cur_row++, "Копия результата флюорографии", stud.MedicineFluorography ? "+" : "", cellStyleWithBorder, cellStyleTextCenter);
-            SetValueToBCDCellsMergeBC(wb, sheet, cur_row++, "Копия сертификата о прививках", stud.MedicineVaccine ? "+" : "", cellStyleWithBorder, cellStyleTextCenter);
-            SetValueToBCDCellsMergeBC(wb, sheet, cur_row++, "Медицинская справка", stud.MedicineLetter ? "+" : "", cellStyleWithBorder, cellStyleTextCenter);
+            SetValueToLast2Cells(wb, sheet, cur_row++, "Копия медицинского полиса", (stud.Polis != null) ? "+" : "", cellStyleWithBorder, cellStyleTextCenter);
+            SetValueToLast2Cells(wb, sheet, cur_row++, "Копия результата флюорографии", stud.MedicineFluorography ? "+" : "", cellStyleWithBorder, cellStyleTextCenter);
+            SetValueToLast2Cells(wb, sheet, cur_row++, "Копия сертификата о прививках", stud.MedicineVaccine ? "+" : "", cellStyleWithBorder, cellStyleTextCenter);
+            SetValueToLast2Cells(wb, sheet, cur_row++, "Медицинская справка", stud.MedicineLetter ? "+" : "", cellStyleWithBorder, cellStyleTextCenter);
 
             if (colAutoSize)
             {
@@ -199,7 +199,7 @@ namespace StudBase
             });
         }
 
-        void SetValueToBCDCellsMergeBC(HSSFWorkbook wb, ISheet sheet, int currentRow, string v1, string v2, ICellStyle cellStyle1, ICellStyle cellStyle2)
+        void SetValueToLast2Cells(HSSFWorkbook wb, ISheet sheet, int currentRow, string v1, string v2, ICellStyle cellStyle1, ICellStyle cellStyle2)
         {
             sheet.GetRow(currentRow).GetCell(1).With(cell =>
             {
@@ -238,10 +238,10 @@ namespace StudBase
 
         private void buttonNationalAdd(object sender, RoutedEventArgs e)
         {
-            var scannationalAdd = new winNation();
-            if (scannationalAdd.ShowDialog() == true)
+            var winNation = new winNation();
+            if (winNation.ShowDialog() == true)
             {
-                Data._Nationality.Add(scannationalAdd.Value);
+                Data._Nationality.Add(winNation.Value);
                 Data.Save();
             }
         }
@@ -270,10 +270,10 @@ namespace StudBase
             var errorStudents = Data._Students.Where(s => s.Special == null);
             if (errorStudents.Count() > 0)
             {
-                string ef = "";
+                string names = "";
                 foreach (var stud in errorStudents)
-                    ef += stud.Lname + " " + stud.FName + ", ";
-                MessageBox.Show("Нужно указать специальность для следующих абитуриентов: " + ef);
+                    names += stud.Lname + " " + stud.FName + ", ";
+                MessageBox.Show("Нужно указать специальность для следующих абитуриентов: " + names);
                 return;
             }
             HSSFWorkbook hssfworkbook = new HSSFWorkbook();
@@ -658,8 +658,8 @@ namespace StudBase
         }
         private void menuExportPPK(object sender, RoutedEventArgs e)
         {
-            Student[] tmp = Data._Students.Where((s) => s.Joined).ToArray();
-            var students = tmp.OrderBy(s => s.SpecialIndex);
+            Student[] joined = Data._Students.Where((s) => s.Joined).ToArray();
+            var students = joined.OrderBy(s => s.SpecialIndex);
             HSSFWorkbook hssfworkbook = new HSSFWorkbook();
             ISheet mySheet = hssfworkbook.CreateSheet(DateTime.Now.ToShortDateString());
             createCells(mySheet, 0, students.Count() + 1, 0, 46, null);
@@ -1021,9 +1021,9 @@ namespace StudBase
             {
                 if (otdel == 3) continue;
                 var ordered = sortedstudents.Where((s) => s.Special.Otdel == otdel);
-                var cell009 = mySheet.GetRow(row).GetCell(0);
-                cell009.SetCellValue(Data.GetOtdelName(otdel));
-                cell009.CellStyle = cellStyle;
+                var otdelCell = mySheet.GetRow(row).GetCell(0);
+                otdelCell.SetCellValue(Data.GetOtdelName(otdel));
+                otdelCell.CellStyle = cellStyle;
                 row++;
 
                 row = BankWriteStudents(ordered, mySheet, row);
